@@ -9,6 +9,7 @@ using Microsoft.JSInterop;
 namespace Admin.Components.Pages.QuanLySanPham
 {
     [Microsoft.AspNetCore.Components.Layout(typeof(MainLayout))]
+    [Route("/")]
     [Route("/quanlysanpham")]
 
     public class QuanLySanPham : ComponentBase

@@ -1,0 +1,6 @@
+namespace API.HeThong
+{
+    public class XulyId
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace API.Models.DTO
+{
+    public class NhanVienDTO
+    {
+        public Guid Id { get; set; }
+        public Guid NguoiDungId { get; set; }
+        public Guid? ChucVuId { get; set; }
+        public string Ho { get; set; } = "";
+        public string Ten { get; set; } = "";
+        public string Sdt { get; set; } = "";
+        public string Gmail { get; set; } = "";
+        public DateTime NgaySinh { get; set; }
+        public bool TrangThai { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace API.Models
+{
+    public class DiaChi
+    {
+        public string Tinh { get; set; } = "";
+        public string DiaChiCuThe { get; set; } = "";
+        public bool TrangThai { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace API.Models
+{
+    public class KhachHang
+    {
+        public Guid NguoiDungId { get; set; }
+        public bool TrangThai { get; set; }
+        public string? GhiChu { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace API.Models
+{
+    public class NhaCungCap
+    {
+        public Guid Id { get; set; }
+        public string Ten { get; set; } = "";
+        public string Mota { get; set; } = "";
+    }
+}

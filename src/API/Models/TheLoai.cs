@@ -1,0 +1,9 @@
+namespace API.Models
+{
+    public class TheLoai
+    {
+        public Guid Id { get; set; }
+        public string Ten { get; set; } = "";
+        public string Mota { get; set; } = "";
+    }
+}

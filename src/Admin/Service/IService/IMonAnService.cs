@@ -1,0 +1,7 @@
+namespace Admin.Service.IService
+{
+    public interface IMonAnService
+    {
+        Task<string> GetIdMonAn();
+    }
+}
