@@ -1,8 +1,11 @@
 using System.Net.Http.Json;
 using Admin.Service;
+using API.Models;
 using ApiStub;
 using Bunit;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -21,6 +24,7 @@ namespace Admin.Tests
             var configuration = new ConfigurationBuilder()
                 .AddInMemoryCollection(new Dictionary<string, string?> { ["ApiUrl"] = "http://localhost/api/" })
                 .Build();
+            Services.AddSingleton<IWebHostEnvironment>(new WebRoot());
             Services.AddAdminServices(configuration)
                 .ConfigurePrimaryHttpMessageHandler(() => Api.Server.CreateHandler());
             ApiClient = Api.CreateClient();
@@ -34,6 +38,17 @@ namespace Admin.Tests
             return (await response.Content.ReadFromJsonAsync<T>())!;
         }
 
+        protected async Task<(TheLoai, ThuongHieu, NhaCungCap, DongGoi)> PostDanhMuc()
+        {
+            return (await Post("TheLoai", new TheLoai { Id = Guid.NewGuid(), Ten = "Món chính" }),
+                await Post("ThuongHieu", new ThuongHieu { Id = Guid.NewGuid(), Ten = "Bếp Việt" }),
+                await Post("NhaCungCap", new NhaCungCap { Id = Guid.NewGuid(), Ten = "Chợ Lớn" }),
+                await Post("DongGoi", new DongGoi { Id = Guid.NewGuid(), Ten = "Hộp giấy" }));
+        }
+
+        protected async Task<List<T>> GetList<T>(string collection) =>
+            (await ApiClient.GetFromJsonAsync<List<T>>(collection))!;
+
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
@@ -42,5 +57,16 @@ namespace Admin.Tests
                 Api.Dispose();
             }
         }
+    }
+
+    // The web root the upload service saves into: a folder of its own per test
+    internal class WebRoot : IWebHostEnvironment
+    {
+        public string WebRootPath { get; set; } = Directory.CreateTempSubdirectory().FullName;
+        public IFileProvider WebRootFileProvider { get; set; } = new NullFileProvider();
+        public string ApplicationName { get; set; } = "Admin";
+        public IFileProvider ContentRootFileProvider { get; set; } = new NullFileProvider();
+        public string ContentRootPath { get; set; } = "";
+        public string EnvironmentName { get; set; } = "Test";
     }
 }

@@ -56,7 +56,7 @@ namespace Admin.Components.Pages.QuanLySanPham
         /// <summary>
         /// Chi tiết món ăn đang được chỉnh sửa
         /// </summary>
-        [Parameter] public ChiTietMonAnDTO ChiTietMonAnSua { get; set; } = new();
+        [Parameter] public ChiTietMonAnDTO? ChiTietMonAnSua { get; set; }
 
         /// <summary>
         /// Text hiển thị trên nút thêm chi tiết
