@@ -21,6 +21,7 @@ namespace Admin.Tests
         protected AdminTestContext()
         {
             JSInterop.Mode = JSRuntimeMode.Loose;
+            DefaultWaitTimeout = TimeSpan.FromSeconds(10);
             var configuration = new ConfigurationBuilder()
                 .AddInMemoryCollection(new Dictionary<string, string?> { ["ApiUrl"] = "http://localhost/api/" })
                 .Build();
