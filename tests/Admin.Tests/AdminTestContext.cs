@@ -25,6 +25,7 @@ namespace Admin.Tests
             var configuration = new ConfigurationBuilder()
                 .AddInMemoryCollection(new Dictionary<string, string?> { ["ApiUrl"] = "http://localhost/api/" })
                 .Build();
+            Services.AddSingleton<IConfiguration>(configuration);
             Services.AddSingleton<IWebHostEnvironment>(new WebRoot());
             Services.AddAdminServices(configuration)
                 .ConfigurePrimaryHttpMessageHandler(() => Api.Server.CreateHandler());
