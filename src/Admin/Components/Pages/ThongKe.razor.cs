@@ -168,18 +168,6 @@ namespace Admin.Components.Pages.ThongKe
                 hoaDons = await apiService.GetAsync<List<HoaDon>>("HoaDon");
                 hoaDonChiTiets = await apiService.GetAsync<List<HoaDonChiTiet>>("HoaDonChiTiet");
                 chitietmonAns = await ChiTietMonAnService.GetAll();
-                Data = new()
-                {
-                    new ChartSegment { Label = "Đã huỷ", Color = "#e74c3c", Value = PercentDaHuy },
-                    new ChartSegment { Label = "Chờ xác nhận", Color = "#f1c40f", Value = PercentChoXacNhan },
-                    new ChartSegment { Label = "Chờ giao hàng", Color = "#8e44ad", Value = PercentChoGiaoHang },
-                    new ChartSegment { Label = "Đang vận chuyển", Color = "#3498db", Value = PercentDangVanChuyen },
-                    new ChartSegment { Label = "Đã giao hàng", Color = "#1abc9c", Value = PercentDaGiaoHang },
-                    new ChartSegment { Label = "Đã thanh toán", Color = "#2ecc71", Value = PercentDaThanhToan },
-                    new ChartSegment { Label = "Chờ thanh toán", Color = "#95a5a6", Value = PercentChoThanhToan },
-                    new ChartSegment { Label = "Hoàn thành", Color = "#27ae60", Value = PercentHoanThanh },
-                   new ChartSegment { Label = "Trả hàng", Color = "#16a085", Value = PercentTraHang }
-                };
                 Console.WriteLine($"Loaded {hoaDons.Count} HoaDon records.");
                 Console.WriteLine($"Loaded {hoaDonChiTiets.Count} HoaDonChiTiet records.");
                 Console.WriteLine($"Loaded {chitietmonAns.Count} GiayChiTiet records.");
@@ -285,6 +273,18 @@ namespace Admin.Components.Pages.ThongKe
                 DateTime startOfTAll = DateTime.Now.Date;
                 DateTime endOfTAll = DateTime.Now.Date;
                 CalculateOrderStatusPercentages(startOfTAll, endOfTAll);
+                Data = new()
+                {
+                    new ChartSegment { Label = "Đã huỷ", Color = "#e74c3c", Value = PercentDaHuy },
+                    new ChartSegment { Label = "Chờ xác nhận", Color = "#f1c40f", Value = PercentChoXacNhan },
+                    new ChartSegment { Label = "Chờ giao hàng", Color = "#8e44ad", Value = PercentChoGiaoHang },
+                    new ChartSegment { Label = "Đang vận chuyển", Color = "#3498db", Value = PercentDangVanChuyen },
+                    new ChartSegment { Label = "Đã giao hàng", Color = "#1abc9c", Value = PercentDaGiaoHang },
+                    new ChartSegment { Label = "Đã thanh toán", Color = "#2ecc71", Value = PercentDaThanhToan },
+                    new ChartSegment { Label = "Chờ thanh toán", Color = "#95a5a6", Value = PercentChoThanhToan },
+                    new ChartSegment { Label = "Hoàn thành", Color = "#27ae60", Value = PercentHoanThanh },
+                   new ChartSegment { Label = "Trả hàng", Color = "#16a085", Value = PercentTraHang }
+                };
 
                 await FilterData();
 
