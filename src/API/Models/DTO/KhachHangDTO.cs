@@ -2,6 +2,7 @@ namespace API.Models.DTO
 {
     public class KhachHangDTO
     {
+        public Guid Id { get; set; }
         public Guid NguoiDungId { get; set; }
         public string Ho { get; set; } = "";
         public string Ten { get; set; } = "";

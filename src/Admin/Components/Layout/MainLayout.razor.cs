@@ -10,6 +10,8 @@ namespace Admin.Components.Layout
             ("quanlysanpham", "Sản phẩm"),
             ("them-mon-an", "Thêm món ăn"),
             ("quanlydanhmuc", "Danh mục"),
+            ("quanlykhachhang", "Khách hàng"),
+            ("quanlynhanvien", "Nhân viên"),
             ("quanlychucvu", "Chức vụ"),
             ("thongke", "Thống kê"),
         };

@@ -123,7 +123,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             if (type == "add")
             {
                 var newItem = new ChucVu { Ten = newItemTen, Mota = newItemMota };
-                await apiService.PostAsync<ChucVu, ChucVu>("TheLoai", newItem);
+                await apiService.PostAsync<ChucVu, ChucVu>("ChucVu", newItem);
             }
             else
             {
@@ -133,8 +133,8 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 }
                 else
                 {
-                    var sua = new ChucVu { Ten = newItemTen, Mota = newItemMota };
-                    await apiService.PutAsync("TheLoai", sua);
+                    var sua = new ChucVu { Id = id, Ten = newItemTen, Mota = newItemMota };
+                    await apiService.PutAsync("ChucVu", sua);
                 }
             }
 

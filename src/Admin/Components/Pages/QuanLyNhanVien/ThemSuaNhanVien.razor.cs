@@ -78,6 +78,9 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 builder.CloseElement();
             }
             builder.OpenComponent<ThemChucVu>(24);
+            builder.AddComponentParameter(25, "showModal", showChucVu);
+            builder.AddComponentParameter(26, "OnClose", EventCallback.Factory.Create(this, () => showChucVu = false));
+            builder.AddComponentParameter(27, "OnLoad", EventCallback.Factory.Create(this, OnInitializedAsync));
             builder.CloseComponent();
         }
 
@@ -140,6 +143,12 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 }
             }));
             builder.CloseComponent();
+            builder.OpenElement(55, "button");
+            builder.AddAttribute(56, "type", "button");
+            builder.AddAttribute(57, "class", "btn-add");
+            builder.AddAttribute(58, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ThemChucVu));
+            builder.AddContent(59, "+");
+            builder.CloseElement();
             builder.CloseElement();
 
             // Trạng thái
@@ -361,7 +370,8 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                     Sdt = nv.Sdt,
                     TrangThai = nv.TrangThai,
                     NgaySinh = nv.NgaySinh,
-                    NguoiDungId = nv.NguoiDungId
+                    NguoiDungId = nv.NguoiDungId,
+                    ChucVuId = nv.ChucVuId
                 };
             }
 
