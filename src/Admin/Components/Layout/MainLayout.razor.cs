@@ -14,6 +14,7 @@ namespace Admin.Components.Layout
             ("quanlynhanvien", "Nhân viên"),
             ("quanlychucvu", "Chức vụ"),
             ("thongke", "Thống kê"),
+            ("banhang", "Bán hàng"),
         };
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
