@@ -3,7 +3,6 @@ using API.Models.DTO;
 using Admin.Service.IService;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.Web;
 
 namespace Admin.Components.Pages.KhachHang
 {
@@ -20,47 +19,10 @@ namespace Admin.Components.Pages.KhachHang
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<PageTitle>(0);
-            builder.AddAttribute(1, "ChildContent", (RenderFragment)(title => title.AddContent(2, "Quản lý Khách hàng")));
-            builder.CloseComponent();
-
-            builder.OpenElement(3, "div");
-            builder.AddAttribute(4, "class", "container");
-            builder.AddMarkupContent(5, "<div class=\"header\"><h1>Quản lý Khách hàng</h1></div>");
-            builder.OpenElement(6, "button");
-            builder.AddAttribute(7, "class", "btn btn-success");
-            builder.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Them));
-            builder.AddContent(9, "➕ Thêm khách hàng");
-            builder.CloseElement();
-
-            builder.OpenElement(10, "table");
-            builder.AddAttribute(11, "class", "data-table");
-            builder.AddMarkupContent(12, "<thead><tr><th>STT</th><th>Họ tên</th><th>Số điện thoại</th><th>Email</th><th>Ngày sinh</th><th>Trạng thái</th><th>Ghi chú</th><th>Thao tác</th></tr></thead>");
-            builder.OpenElement(13, "tbody");
-            for (int i = 0; i < khachHangList.Count; i++)
-            {
-                var row = khachHangList[i];
-                builder.OpenElement(14, "tr");
-                foreach (var cell in new object?[] { i + 1, row.Ho + " " + row.Ten, row.Sdt, row.Gmail, row.NgaySinh.ToString("dd/MM/yyyy"),
-                    row.TrangThai ? "Hoạt động" : "Ngừng hoạt động", row.GhiChu })
-                {
-                    builder.OpenElement(15, "td");
-                    builder.AddContent(16, cell);
-                    builder.CloseElement();
-                }
-                builder.OpenElement(17, "td");
-                builder.OpenElement(18, "button");
-                builder.AddAttribute(19, "class", "btn btn-warning btn-sm");
-                builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Sua(row)));
-                builder.AddContent(21, "✏\uFE0F Sửa");
-                builder.CloseElement();
-                builder.CloseElement();
-                builder.CloseElement();
-            }
-            builder.CloseElement();
-            builder.CloseElement();
-            builder.CloseElement();
-
+            BangDanhSach.Render(builder, 0, this, "Quản lý Khách hàng", "➕ Thêm khách hàng", Them,
+                new[] { "Họ tên", "Số điện thoại", "Email", "Ngày sinh", "Trạng thái", "Ghi chú" }, khachHangList,
+                row => new object?[] { row.Ho + " " + row.Ten, row.Sdt, row.Gmail, row.NgaySinh.ToString("dd/MM/yyyy"),
+                    row.TrangThai ? "Hoạt động" : "Ngừng hoạt động", row.GhiChu }, Sua);
             builder.OpenComponent<ThemSuaKhachHang>(30);
             builder.AddComponentParameter(31, "showModal", showModal);
             builder.AddComponentParameter(32, "isEdit", isEdit);
