@@ -3,6 +3,7 @@ using Admin.Service;
 using API.Models;
 using ApiStub;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.FileProviders;
@@ -50,6 +51,19 @@ namespace Admin.Tests
 
         protected async Task<List<T>> GetList<T>(string collection) =>
             (await ApiClient.GetFromJsonAsync<List<T>>(collection))!;
+
+        // Every stylesheet the page links is shipped in the Admin's wwwroot, so the browser gets no 404
+        protected static void LinkedStylesheetsExist<T>(IRenderedComponent<T> page) where T : IComponent
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Admin.slnx")))
+            {
+                root = root.Parent!;
+            }
+            var hrefs = page.FindAll("link[rel=stylesheet]").Select(l => l.GetAttribute("href")!).Where(h => !h.StartsWith("http")).ToList();
+            Assert.NotEmpty(hrefs);
+            Assert.All(hrefs, h => Assert.True(File.Exists(Path.Combine(root.FullName, "src", "Admin", "wwwroot", h.TrimStart('/'))), h));
+        }
 
         protected override void Dispose(bool disposing)
         {

@@ -94,6 +94,7 @@ namespace Admin.Tests
 
             await page.InvokeAsync(() => page.Find(".details-header .btn-primary").Click());
             page.WaitForAssertion(() => Assert.Contains("Đồ uống", page.Find(".modal-content select").TextContent));
+            LinkedStylesheetsExist(page);
             await FillDetail(page, doUong.Id, 5);
             await page.InvokeAsync(() => page.Find(".modal-content textarea").Change("Ly lớn"));
             page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[] { 1, 2, 3 }, "tra.png"));

@@ -45,6 +45,7 @@ namespace Admin.Tests
             await page.InvokeAsync(() => page.FindAll(".tab")[3].Click());
 
             await page.InvokeAsync(() => page.Find(".tab-content.active .btn-success").Click());
+            LinkedStylesheetsExist(page);
             await page.InvokeAsync(() => page.Find(".modal-box input").Change("Túi nilon"));
             await page.InvokeAsync(() => page.Find(".modal-box .btn-primary").Click());
             page.WaitForAssertion(() => Assert.Equal(new[] { "Túi nilon" }, Names(page)));

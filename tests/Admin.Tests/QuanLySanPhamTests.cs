@@ -18,6 +18,7 @@ namespace Admin.Tests
 
             page.WaitForAssertion(() =>
                 Assert.Equal(new[] { "Phở bò", "Trà đá" }, page.FindAll(".product-title").Select(e => e.TextContent)));
+            LinkedStylesheetsExist(page);
         }
 
         [Fact]

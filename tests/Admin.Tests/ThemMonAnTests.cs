@@ -103,6 +103,7 @@ namespace Admin.Tests
             var page = await Open();
 
             await page.InvokeAsync(() => page.FindAll(".select-with-add .btn-add")[0].Click());
+            LinkedStylesheetsExist(page);
             await page.InvokeAsync(() => page.Find(".modal-box input").Change("Món nướng"));
             await page.InvokeAsync(() => page.Find(".modal-box .btn-primary").Click());
 
