@@ -45,6 +45,7 @@ namespace Admin.Tests
             Assert.Equal(new[] { "Đã huỷ (33)", "Đã thanh toán (33)", "Hoàn thành (33)", "Trả hàng (33)" },
                 page.FindAll(".chart-legend span").Select(Text).Where(t => !t.EndsWith("(0)")));
             Assert.Contains("#e74c3c 0deg 90deg", page.Find(".fake-pie").GetAttribute("style"));
+            LinkedStylesheetsExist(page);
         }
 
         [Fact]
@@ -55,6 +56,7 @@ namespace Admin.Tests
             {
                 await PostMonAn($"M{i}", 10 * i);
             }
+            await Post("ChiTietMonAn", new ChiTietMonAn { MonAnId = "M1", TrangThai = true });
             await PostHoaDon(homNay, "Hoàn thành", 21000, Enumerable.Range(1, 6).Select(i => ($"M{i}", i, true)).ToArray());
             await PostHoaDon(homNay.AddDays(-2), "Hoàn thành", 10000, ("M1", 10, true));
             var page = Render<ThongKePage>();
@@ -74,7 +76,8 @@ namespace Admin.Tests
             await page.InvokeAsync(() => page.FindAll(".custom-date-filter input")[1].Change(homNay.AddDays(-1).ToString("yyyy-MM-dd")));
             await page.InvokeAsync(() => page.Find(".custom-date-filter button").Click());
             Assert.Equal(new[] { "M1" }, BanChay());
-            Assert.Equal("10", page.FindAll(".product-table")[0].QuerySelector("tbody td:nth-child(3)")!.TextContent);
+            Assert.Equal(new[] { "10", 10000m.ToString("N0") + " ₫" },
+                page.FindAll(".product-table")[0].QuerySelectorAll("tbody td").Skip(2).Take(2).Select(e => e.TextContent));
 
             string[] TonKho() => page.FindAll(".product-table")[1].QuerySelectorAll("tbody td:nth-child(3)").Select(e => e.TextContent).ToArray();
             Assert.Equal(new[] { "10", "20", "30", "40", "50" }, TonKho());

@@ -395,16 +395,17 @@ namespace Admin.Components.Pages.ThongKe
                                          DuongDanAnh = e.ma.Anhs.FirstOrDefault()?.DuongDan ?? "",
                                          Gia = e.join.hdct.ThanhTien, 
                                          kc = e.ma.TheLoai,           
-                                         SoLuong = e.join.hdct.Soluong
+                                         SoLuong = e.join.hdct.Soluong,
+                                         Dong = e.join.hdct
                                      })
                                      .GroupBy(x => x.Ten)
                                      .Select(g => new DanhSachSanPhamBanChay
                                      {
                                          TenSanPham = g.Key,
                                          Anh = g.First().DuongDanAnh,
-                                         GiaTien = g.Sum(x => x.Gia * x.SoLuong),
+                                         GiaTien = g.DistinctBy(x => x.Dong).Sum(x => x.Gia * x.SoLuong),
                                          TheLoai = string.Join(", ", g.Select(x => x.kc).Distinct()),
-                                         SoLuong = g.Sum(x => x.SoLuong)
+                                         SoLuong = g.DistinctBy(x => x.Dong).Sum(x => x.SoLuong)
                                      })
                                      .OrderByDescending(x => x.SoLuong)
                                      .ToList();
