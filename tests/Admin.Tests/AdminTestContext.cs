@@ -18,6 +18,8 @@ namespace Admin.Tests
     {
         protected readonly WebApplicationFactory<Store> Api = new();
         protected readonly HttpClient ApiClient;
+        // The requests the API answers with 500, as a failing server would
+        protected Func<HttpRequestMessage, bool> ApiTuChoi = _ => false;
 
         protected AdminTestContext()
         {
@@ -29,7 +31,8 @@ namespace Admin.Tests
             Services.AddSingleton<IConfiguration>(configuration);
             Services.AddSingleton<IWebHostEnvironment>(new WebRoot());
             Services.AddAdminServices(configuration)
-                .ConfigurePrimaryHttpMessageHandler(() => Api.Server.CreateHandler());
+                .ConfigurePrimaryHttpMessageHandler(() => Api.Server.CreateHandler())
+                .AddHttpMessageHandler(() => new TuChoi(r => ApiTuChoi(r)));
             ApiClient = Api.CreateClient();
             ApiClient.BaseAddress = new Uri("http://localhost/api/");
         }
@@ -73,6 +76,12 @@ namespace Admin.Tests
                 Api.Dispose();
             }
         }
+    }
+
+    internal class TuChoi(Func<HttpRequestMessage, bool> tuChoi) : DelegatingHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+            tuChoi(request) ? Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.InternalServerError)) : base.SendAsync(request, cancellationToken);
     }
 
     // The web root the upload service saves into: a folder of its own per test

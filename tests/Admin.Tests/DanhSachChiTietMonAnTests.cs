@@ -1,5 +1,6 @@
 using Admin.Components.Pages.QuanLySanPham;
 using API.Models;
+using API.Models.DTO;
 using Bunit;
 using Microsoft.AspNetCore.Components.Forms;
 
@@ -65,6 +66,53 @@ namespace Admin.Tests
             await page.InvokeAsync(() => page.Find(".product-title-input").Change("Tên tạm"));
             await page.InvokeAsync(() => page.Find(".btn-cancel").Click());
             page.WaitForAssertion(() => Assert.Equal("Phở bò đặc biệt", page.Find(".product-title").TextContent));
+        }
+
+        [Fact]
+        public async Task A_dish_without_a_name_is_not_saved()
+        {
+            var page = await OpenPhoBo();
+
+            await page.InvokeAsync(() => page.Find(".btn-edit").Click());
+            await page.InvokeAsync(() => page.Find(".product-title-input").Change(""));
+            await page.InvokeAsync(() => page.Find(".btn-save").Click());
+
+            Assert.Equal("Vui lòng nhập tên món ăn", page.Find(".validation-errors").TextContent.Trim());
+            Assert.Equal("Phở bò", (await GetList<MonAn>("MonAn")).Single().Ten);
+        }
+
+        [Fact]
+        public async Task Saves_the_api_refuses_are_reported_and_change_nothing()
+        {
+            var page = await OpenPhoBo();
+            ApiTuChoi = r => r.Method == HttpMethod.Put;
+            void Says(string loi) => page.WaitForAssertion(() => Assert.Equal(loi, page.Find(".message-box span").TextContent));
+
+            await page.InvokeAsync(() => page.Find(".btn-edit").Click());
+            await page.InvokeAsync(() => page.Find(".product-title-input").Change("Phở gà"));
+            await page.InvokeAsync(() => page.Find(".btn-save").Click());
+            Says("Lỗi khi cập nhật món ăn!");
+            Assert.NotNull(page.Find(".btn-save"));
+
+            await page.InvokeAsync(() => page.Find(".btn-cancel").Click());
+            await page.InvokeAsync(() => page.Find(".detail-card .btn-edit").Click());
+            await page.InvokeAsync(() => page.Find(".modal-content input[type=number]").Change("12"));
+            await page.InvokeAsync(() => page.Find(".modal-content .btn-success").Click());
+            Says("Lỗi khi cập nhật chi tiết!");
+            Assert.NotNull(page.Find(".modal-content"));
+
+            await page.InvokeAsync(() => page.Find(".modal-content .btn-close").Click());
+            await page.InvokeAsync(() => page.Find(".details-header .btn-primary").Click());
+            await FillDetail(page, theLoai.Id, 9);
+            await page.InvokeAsync(() => page.Find(".modal-content .btn-success").Click());
+            Says("Lỗi khi cập nhật chi tiết!");
+
+            await page.InvokeAsync(() => page.Find(".modal-content .btn-close").Click());
+            JSInterop.Setup<bool>("confirm", _ => true).SetResult(true);
+            await page.InvokeAsync(() => page.Find(".detail-card .btn-delete").Click());
+            Says("Lỗi khi đổi trạng thái!");
+            Assert.Equal("Hoạt động", page.Find(".detail-status").TextContent.Trim());
+            Assert.Equal(40, (await GetList<ChiTietMonAn>("ChiTietMonAn")).Single().Soluong);
         }
 
         [Fact]
@@ -134,6 +182,24 @@ namespace Admin.Tests
                 var sua = (await GetList<ChiTietMonAn>("ChiTietMonAn")).Single();
                 Assert.Equal((chiTiet.Id, 12, "Tô lớn", "pho.png"), (sua.Id, sua.Soluong, sua.Mota, sua.Anhs.Single().Ten));
             });
+        }
+
+        [Fact]
+        public void A_detail_updated_unchanged_is_not_merged_into_itself()
+        {
+            var dangSua = new ChiTietMonAnDTO { Id = Guid.NewGuid(), MonAnId = "phobo", Soluong = 40, DanhSachAnh = new List<Anh> { new Anh { Ten = "pho.png" } } };
+            ChiTietMonAnDTO? gui = null;
+            var form = Render<ThemChiTietMonAn>(p => p
+                .Add(x => x.DanhSachChiTiet, new List<ChiTietMonAnDTO> { dangSua })
+                .Add(x => x.ChiTietMonAnSua, dangSua)
+                .Add(x => x.MonAnId, "phobo")
+                .Add(x => x.OnThemChiTiet, ct => gui = ct));
+            form.WaitForAssertion(() => Assert.Contains("pho.png", form.Find(".image-preview").TextContent));
+
+            form.Find(".btn-success").Click();
+
+            Assert.Equal((40, 1), (dangSua.Soluong, dangSua.DanhSachAnh.Count));
+            Assert.Equal((40, 1), (gui!.Soluong, gui.DanhSachAnh.Count));
         }
 
         [Fact]

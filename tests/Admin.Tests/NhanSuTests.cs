@@ -26,32 +26,36 @@ namespace Admin.Tests
         {
             var page = Render<QuanLyKhachHang>();
             await page.InvokeAsync(() => page.Find(".container .btn-success").Click());
-            await Fill(page, "Nguyen", "An", "1990-05-06");
+            await Fill(page, "Nguyễn", "An", "1990-05-06");
             await page.InvokeAsync(() => page.FindAll(".modal-body input.form-control")[2].Change("0901234567"));
             await page.InvokeAsync(() => page.Find(".modal-body textarea").Change("Khach quen"));
             await page.InvokeAsync(() => page.Find(".modal-body form").Submit());
 
-            page.WaitForAssertion(() => Assert.Equal(new[] { "1|Nguyen An|0901234567||06/05/1990|Ngừng hoạt động|Khach quen|✏\uFE0F Sửa" }, Rows(page)));
+            page.WaitForAssertion(() => Assert.Equal(new[] { "1|Nguyễn An|0901234567||06/05/1990|Ngừng hoạt động|Khach quen|✏\uFE0F Sửa" }, Rows(page)));
             Assert.Contains("Thêm khách hàng thành công.", LastSwal());
 
             await page.InvokeAsync(() => page.Find("tbody .btn-warning").Click());
-            await page.InvokeAsync(() => page.FindAll(".modal-body input.form-control")[1].Change("Binh"));
+            await page.InvokeAsync(() => page.FindAll(".modal-body input.form-control")[1].Change("Bình"));
             await page.InvokeAsync(() => page.Find(".modal-body input[type=checkbox]").Change(true));
             await page.InvokeAsync(() => page.Find(".modal-body form").Submit());
 
-            page.WaitForAssertion(() => Assert.StartsWith("1|Nguyen Binh|0901234567||06/05/1990|Hoạt động|", Rows(page).Single()));
+            page.WaitForAssertion(() => Assert.StartsWith("1|Nguyễn Bình|0901234567||06/05/1990|Hoạt động|", Rows(page).Single()));
             Assert.Single(await GetList<KhachHang>("KhachHang"));
-            Assert.Equal("Binh", (await GetList<NguoiDung>("NguoiDung")).Single().Ten);
+            Assert.Equal("Bình", (await GetList<NguoiDung>("NguoiDung")).Single().Ten);
         }
 
         [Fact]
-        public async Task A_customer_without_a_name_is_refused()
+        public async Task A_customer_without_a_name_or_with_digits_in_it_is_refused()
         {
             var page = Render<QuanLyKhachHang>();
             await page.InvokeAsync(() => page.Find(".container .btn-success").Click());
             await page.InvokeAsync(() => page.Find(".modal-body form").Submit());
-
             Assert.Contains("Chưa nhập thông tin Họ Tên", LastSwal());
+
+            await Fill(page, "Tran1", "An", "1990-05-06");
+            await page.InvokeAsync(() => page.Find(".modal-body form").Submit());
+
+            Assert.Contains("Họ hoặc tên chứa ký tự đặc biệt", LastSwal());
             Assert.Empty(await GetList<NguoiDung>("NguoiDung"));
         }
 
@@ -62,16 +66,16 @@ namespace Admin.Tests
             var page = Render<QuanLyNhanVien>();
             await page.InvokeAsync(() => page.Find(".container .btn-success").Click());
             page.WaitForAssertion(() => Assert.Contains("Quản lý", page.Find(".modal-body select").TextContent));
-            await Fill(page, "Tran", "Minh", "1995-01-01");
+            await Fill(page, "Trần", "Minh", "1995-01-01");
             await page.InvokeAsync(() => page.Find(".modal-body select").Change(quanLy.Id.ToString()));
             await page.InvokeAsync(() => page.Find(".modal-body form").Submit());
-            page.WaitForAssertion(() => Assert.StartsWith("1|Tran Minh|||01/01/1995|Quản lý|", Rows(page).Single()));
+            page.WaitForAssertion(() => Assert.StartsWith("1|Trần Minh|||01/01/1995|Quản lý|", Rows(page).Single()));
 
             await page.InvokeAsync(() => page.Find("tbody .btn-warning").Click());
             await page.InvokeAsync(() => page.FindAll(".modal-body input.form-control")[1].Change("Khoa"));
             await page.InvokeAsync(() => page.Find(".modal-body form").Submit());
 
-            page.WaitForAssertion(() => Assert.StartsWith("1|Tran Khoa|||01/01/1995|Quản lý|", Rows(page).Single()));
+            page.WaitForAssertion(() => Assert.StartsWith("1|Trần Khoa|||01/01/1995|Quản lý|", Rows(page).Single()));
             Assert.Equal(quanLy.Id, (await GetList<NhanVien>("NhanVien")).Single().ChucVuId);
         }
 

@@ -75,6 +75,7 @@ namespace Admin.Tests
 
             await page.WaitForAssertionAsync(async () =>
                 Assert.Contains("MA004", (await GetList<MonAn>("MonAn")).Select(m => m.Id)));
+            Assert.EndsWith("/quanlysanpham", Services.GetRequiredService<NavigationManager>().Uri);
         }
 
         [Fact]
@@ -121,6 +122,36 @@ namespace Admin.Tests
             await Submit(page);
 
             page.WaitForAssertion(() => Assert.Equal("❌ Lỗi khi thêm món ăn.", page.Find(".success-message").TextContent));
+        }
+
+        [Fact]
+        public async Task A_detail_the_api_refuses_is_reported()
+        {
+            var page = await Open();
+            ApiTuChoi = r => r.RequestUri!.AbsolutePath.EndsWith("/ChiTietMonAn");
+            await Type(page, "Canh");
+            await AddDetail(page, 3);
+
+            await Submit(page);
+
+            page.WaitForAssertion(() => Assert.Equal("❌ Lỗi khi thêm 1 chi tiết.", page.Find(".success-message").TextContent));
+            Assert.DoesNotContain("quanlysanpham", Services.GetRequiredService<NavigationManager>().Uri);
+        }
+
+        [Fact]
+        public async Task Only_ten_pictures_are_taken_and_no_other_files()
+        {
+            var page = await Open();
+            var anh = Enumerable.Range(1, 11).Select(i => InputFileContent.CreateFromBinary(new byte[] { 1 }, $"a{i}.png")).ToArray();
+
+            page.FindComponent<InputFile>().UploadFiles(anh);
+            page.WaitForAssertion(() => Assert.Equal(10, page.FindAll(".image-preview img").Count));
+            page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("<script></script>", "a.html"));
+
+            var uploads = Path.Combine(Services.GetRequiredService<Microsoft.AspNetCore.Hosting.IWebHostEnvironment>().WebRootPath, "uploads");
+            page.WaitForAssertion(() => Assert.Equal(10, Directory.GetFiles(uploads, "*.png").Length));
+            Assert.Equal(10, page.FindAll(".image-preview img").Count);
+            Assert.Empty(Directory.GetFiles(uploads, "*.html"));
         }
 
         [Fact]

@@ -49,6 +49,17 @@ namespace Admin.Tests
         }
 
         [Fact]
+        public async Task Without_orders_today_the_pie_is_still_drawn()
+        {
+            await PostHoaDon(DateTime.Now.AddDays(-1), "Hoàn thành", 50000, ("pho", 1, true));
+
+            var page = Render<ThongKePage>();
+
+            page.WaitForAssertion(() => Assert.Contains("Hoàn thành (0)", page.Find(".chart-legend").TextContent));
+            Assert.DoesNotContain("NaN", page.Find(".fake-pie").GetAttribute("style"));
+        }
+
+        [Fact]
         public async Task Best_sellers_follow_the_filter_and_both_tables_turn_pages()
         {
             var homNay = DateTime.Now;

@@ -7,6 +7,7 @@ namespace Admin.Service
     public class UploadService : IUploadService
     {
         private const long KichThuocToiDa = 10 * 1024 * 1024;
+        private static readonly string[] DuoiAnh = { ".jpg", ".jpeg", ".png", ".gif", ".webp", ".bmp" };
         private readonly IWebHostEnvironment _env;
 
         public UploadService(IWebHostEnvironment env)
@@ -14,15 +15,21 @@ namespace Admin.Service
             _env = env;
         }
 
-        // Lưu ảnh vào wwwroot/uploads
+        // Lưu ảnh vào wwwroot/uploads; tệp không phải ảnh thì không lưu (kết quả không có Url)
         public async Task<UploadResult> UploadImageAsync(IBrowserFile file)
         {
+            var duoi = Path.GetExtension(file.Name).ToLowerInvariant();
+            if (!DuoiAnh.Contains(duoi))
+            {
+                return new UploadResult { FileName = file.Name };
+            }
             var thuMuc = Path.Combine(_env.WebRootPath, "uploads");
             Directory.CreateDirectory(thuMuc);
-            var tenFile = Guid.NewGuid().ToString("N") + Path.GetExtension(file.Name);
+            var tenFile = Guid.NewGuid().ToString("N") + duoi;
             await using (var luu = File.Create(Path.Combine(thuMuc, tenFile)))
+            await using (var doc = file.OpenReadStream(KichThuocToiDa))
             {
-                await file.OpenReadStream(KichThuocToiDa).CopyToAsync(luu);
+                await doc.CopyToAsync(luu);
             }
             return new UploadResult { Url = "/uploads/" + tenFile, FileName = file.Name };
         }

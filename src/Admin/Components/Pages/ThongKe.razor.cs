@@ -147,6 +147,7 @@ namespace Admin.Components.Pages.ThongKe
         private string BuildPieGradient()
         {
             int total = Data.Sum(x => x.Value);
+            if (total == 0) return "#ccc";
             var stops = new List<string>();
             double start = 0;
 

@@ -212,7 +212,7 @@ namespace Admin.Components.Pages.KhachHang
                     return;
                 }
 
-                if (Regex.IsMatch(currentKhachHang.Ten, "[\\d]|[^a-zA-Z0-9\\s]") && Regex.IsMatch(currentKhachHang.Ho, "[\\d]|[^a-zA-Z0-9\\s]"))
+                if (Regex.IsMatch(currentKhachHang.Ten, "[\\d]|[^\\p{L}\\p{M}0-9\\s]") || Regex.IsMatch(currentKhachHang.Ho, "[\\d]|[^\\p{L}\\p{M}0-9\\s]"))
                 {
                     string hanhDong = isEdit ? "Sửa" : "Thêm";
                     await JS.InvokeVoidAsync("Swal.fire", new { icon = "warning", title = hanhDong + " thất bại!", text = "Họ hoặc tên chứa ký tự đặc biệt", confirmButtonText = "OK" });
@@ -247,7 +247,7 @@ namespace Admin.Components.Pages.KhachHang
                     else
                     {
                         await JS.InvokeVoidAsync("Swal.fire", new { icon = "warning", title = "Lỗi hệ thống!", text = "Khách hàng không tồn tại", confirmButtonText = "OK" });
-                        CloseModel();
+                        await CloseModel();
                         return;
                     }
                 }
@@ -262,8 +262,8 @@ namespace Admin.Components.Pages.KhachHang
                         NgaySinh = currentKhachHang.NgaySinh
                     };
                     API.Models.NguoiDung nguoiDungMoi = await apiService.PostAsync<API.Models.NguoiDung, API.Models.NguoiDung>("NguoiDung", _mapper.Map<API.Models.NguoiDung>(nguoiDung));
-                    currentKhachHang.NguoiDungId = nguoiDungMoi.Id;
-                    API.Models.KhachHang khachHangMoi = await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang>("KhachHang", _mapper.Map<API.Models.KhachHang>(currentKhachHang));
+                    currentKhachHang.NguoiDungId = nguoiDungMoi?.Id ?? Guid.Empty;
+                    API.Models.KhachHang khachHangMoi = nguoiDungMoi == null ? null : await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang>("KhachHang", _mapper.Map<API.Models.KhachHang>(currentKhachHang));
 
                     if (nguoiDungMoi != null && khachHangMoi != null)
                     {
@@ -275,12 +275,12 @@ namespace Admin.Components.Pages.KhachHang
                     }
                 }
 
-                CloseModel();
+                await CloseModel();
             }
             catch (Exception)
             {
                 await JS.InvokeVoidAsync("Swal.fire", new { icon = "warning", title = "Lỗi hệ thống!", text = "Lỗi không xác định", confirmButtonText = "OK" });
-                CloseModel();
+                await CloseModel();
             }
         }
 

@@ -149,6 +149,7 @@ namespace Admin.Components.Pages.QuanLyNhanVien
             itemMota = "";
             newItemTen = "";
             newItemMota = "";
+            showSuccessMessage = false;
             await OnClose.InvokeAsync();
         }
     }

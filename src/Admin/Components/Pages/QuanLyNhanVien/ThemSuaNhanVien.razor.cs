@@ -240,9 +240,9 @@ namespace Admin.Components.Pages.QuanLyNhanVien
                 return;
             }
             if ((!string.IsNullOrWhiteSpace(currentnhanvien.Ten) &&
-                Regex.IsMatch(currentnhanvien.Ten, @"[\d]|[^a-zA-Z0-9\s]"))
+                Regex.IsMatch(currentnhanvien.Ten, @"[\d]|[^\p{L}\p{M}0-9\s]"))
                 || (!string.IsNullOrWhiteSpace(currentnhanvien.Ho) &&
-                Regex.IsMatch(currentnhanvien.Ho, @"[\d]|[^a-zA-Z0-9\s]")))
+                Regex.IsMatch(currentnhanvien.Ho, @"[\d]|[^\p{L}\p{M}0-9\s]")))
             {
                 string tieude = isEdit == true ?
                     "Sửa" : "Thêm";

@@ -41,6 +41,8 @@ namespace Admin.Components.Pages.QuanLySanPham
         private bool showMessage = false;
         private string messageContent = "";
         private bool isSuccess = false;
+        private int soThongBao = 0;
+        private EditContext? editContext;
 
         // Dropdown data
         private List<TheLoai> theLoaiList = new();
@@ -118,7 +120,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                 builder.OpenComponent<EditForm>(42);
                 builder.AddComponentParameter(43, "Model", monAn);
                 builder.AddComponentParameter(44, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, SaveMonAn));
-                builder.AddComponentParameter(45, "ChildContent", (RenderFragment<EditContext>)(context => RenderEditFields));
+                builder.AddComponentParameter(45, "ChildContent", (RenderFragment<EditContext>)(context => { editContext = context; return RenderEditFields; }));
                 builder.CloseComponent();
             }
             else
@@ -514,7 +516,7 @@ namespace Admin.Components.Pages.QuanLySanPham
         {
             if (isEditMode)
             {
-                await SaveMonAn();
+                if (editContext?.Validate() != false) await SaveMonAn();
             }
             else
             {
@@ -534,6 +536,11 @@ namespace Admin.Components.Pages.QuanLySanPham
                 if (monAn != null)
                 {
                     var response = await apiService.PutAsync<MonAn>("MonAn", monAn);
+                    if (!response)
+                    {
+                        ShowMessage("Lỗi khi cập nhật món ăn!", false);
+                        return;
+                    }
                     isEditMode = false;
                     originalMonAn = new MonAn
                     {
@@ -600,16 +607,18 @@ namespace Admin.Components.Pages.QuanLySanPham
 					bool response = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
 					if (response)
 					{
-						LoadData();
+						await LoadData();
 						ShowMessage("Đổi trạng thái thành công!", true);
 					}
 					else
 					{
+						chiTiet.TrangThai = !chiTiet.TrangThai;
 						ShowMessage("Lỗi khi đổi trạng thái!", false);
 					}
 				}
 				catch (Exception ex)
 				{
+					chiTiet.TrangThai = !chiTiet.TrangThai;
 					ShowMessage("Lỗi: " + ex.Message, false);
 				}
 			}
@@ -623,7 +632,12 @@ namespace Admin.Components.Pages.QuanLySanPham
                     // Cập nhật chi tiết hiện có
                     chiTiet.Id = editingChiTiet.Id;
 					var respons = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                    LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
+                    if (!respons)
+                    {
+                        ShowMessage("Lỗi khi cập nhật chi tiết!", false);
+                        return;
+                    }
+                    await LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
                     ShowMessage("Cập nhật chi tiết thành công!", true);
 
                     CloseDetailModal();
@@ -642,7 +656,12 @@ namespace Admin.Components.Pages.QuanLySanPham
                         // Cập nhật chi tiết hiện có
                         chiTiet.Id = chiTietExisting.Id;
 						var respon = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                        LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
+                        if (!respon)
+                        {
+                            ShowMessage("Lỗi khi cập nhật chi tiết!", false);
+                            return;
+                        }
+                        await LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
                         ShowMessage("Cập nhật chi tiết thành công!", true);
                         CloseDetailModal();
                     }
@@ -652,7 +671,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                         var result = await apiService.PostAsync<ChiTietMonAn, ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
                         if (result != null)
                         {
-                            LoadDropdownData();
+                            await LoadDropdownData();
                             danhSachChiTiet.Add(_mapper.Map<ChiTietMonAnDTO>(result));
                             ShowMessage("Thêm chi tiết thành công!", true);
                             CloseDetailModal();
@@ -690,12 +709,16 @@ namespace Admin.Components.Pages.QuanLySanPham
             messageContent = message;
             isSuccess = success;
             showMessage = true;
+            var lan = ++soThongBao;
             StateHasChanged();
             Task.Run(async () =>
             {
                 await Task.Delay(2000);
-                showMessage = false;
-                await InvokeAsync(StateHasChanged);
+                await InvokeAsync(() =>
+                {
+                    if (lan == soThongBao) showMessage = false;
+                    StateHasChanged();
+                });
             });
         }
     }

@@ -247,6 +247,7 @@ namespace Admin.Components.Pages.QuanLySanPham
         async Task LoadData(string tab)
         {
             isLoading = true;
+            errorMessage = "";
             try
             {
                 switch (tab)

@@ -661,7 +661,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                 x.NhaCungCapId == chiTietMoi.NhaCungCapId &&
                 x.DongGoiId == chiTietMoi.DongGoiId);
 
-            if (chiTietTrungLap != null)
+            if (chiTietTrungLap != null && ChiTietMonAnSua == null)
             {
                 // Gộp vào chi tiết đã có
                 chiTietTrungLap.Soluong += chiTietMoi.Soluong;
@@ -710,7 +710,7 @@ namespace Admin.Components.Pages.QuanLySanPham
         // Xử lý upload nhiều file
         private async Task OnFileSelected(InputFileChangeEventArgs e)
         {
-            foreach (var file in e.GetMultipleFiles(10))
+            foreach (var file in e.GetMultipleFiles(e.FileCount).Take(10))
             {
                 var uploadResult = await UploadService.UploadImageAsync(file);
                 if (uploadResult != null && !string.IsNullOrEmpty(uploadResult.Url))
@@ -747,6 +747,7 @@ namespace Admin.Components.Pages.QuanLySanPham
         private void CloseModal()
         {
             showModal = false;
+            showSuccessMessage = false;
             modalType = "";
         }
 
@@ -766,22 +767,22 @@ namespace Admin.Components.Pages.QuanLySanPham
                 case "TheLoai":
                     var tl = new TheLoai { Id = newId, Ten = newItemTen, Mota = newItemMota };
                     await apiService.PostAsync<TheLoai, TheLoai>("TheLoai", tl);
-                    LoadDropdownData();
+                    await LoadDropdownData();
                     break;
                 case "ThuongHieu":
                     var th = new ThuongHieu { Id = newId, Ten = newItemTen, Mota = newItemMota };
                     await apiService.PostAsync<ThuongHieu, ThuongHieu>("ThuongHieu", th);
-                    LoadDropdownData();
+                    await LoadDropdownData();
                     break;
                 case "NhaCungCap":
                     var ncc = new NhaCungCap { Id = newId, Ten = newItemTen, Mota = newItemMota };
                     await apiService.PostAsync<NhaCungCap, NhaCungCap>("NhaCungCap", ncc);
-                    LoadDropdownData();
+                    await LoadDropdownData();
                     break;
                 case "DongGoi":
                     var dg = new DongGoi { Id = newId, Ten = newItemTen, Mota = newItemMota };
                     await apiService.PostAsync<DongGoi, DongGoi>("DongGoi", dg);
-                    LoadDropdownData();
+                    await LoadDropdownData();
                     break;
             }
 

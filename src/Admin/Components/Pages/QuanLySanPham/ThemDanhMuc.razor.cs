@@ -205,6 +205,7 @@ namespace Admin.Components.Pages.QuanLySanPham
             itemMota = "";
             newItemTen = "";
             newItemMota = "";
+            showSuccessMessage = false;
             await OnClose.InvokeAsync();
         }
         #endregion

@@ -174,12 +174,20 @@ namespace Admin.Components.Pages.QuanLySanPham
                     return;
                 }
 
+                var soLoi = 0;
                 foreach (var chiTiet in model.DanhSachChiTiet)
                 {
                     chiTiet.MonAnId = monAnResponse.Id;
-                    await apiService.PostAsync<ChiTietMonAn, ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                    Navigation.NavigateTo("/quanlysanpham", forceLoad: false, replace: false);
+                    if (await apiService.PostAsync<ChiTietMonAn, ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet)) == null) soLoi++;
                 }
+                if (soLoi > 0)
+                {
+                    successMessage = $"❌ Lỗi khi thêm {soLoi} chi tiết.";
+                    showSuccessMessage = true;
+                    submitcheck = false;
+                    return;
+                }
+                Navigation.NavigateTo("/quanlysanpham", forceLoad: false, replace: false);
 
                 successMessage = "✅ Đã thêm món ăn và các chi tiết thành công.";
                 showSuccessMessage = true;
