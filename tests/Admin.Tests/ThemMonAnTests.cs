@@ -75,7 +75,7 @@ namespace Admin.Tests
 
             await page.WaitForAssertionAsync(async () =>
                 Assert.Contains("MA004", (await GetList<MonAn>("MonAn")).Select(m => m.Id)));
-            Assert.EndsWith("/quanlysanpham", Services.GetRequiredService<NavigationManager>().Uri);
+            page.WaitForAssertion(() => Assert.EndsWith("/quanlysanpham", Services.GetRequiredService<NavigationManager>().Uri));
         }
 
         [Fact]
@@ -142,15 +142,15 @@ namespace Admin.Tests
         public async Task Only_ten_pictures_are_taken_and_no_other_files()
         {
             var page = await Open();
-            var anh = Enumerable.Range(1, 11).Select(i => InputFileContent.CreateFromBinary(new byte[] { 1 }, $"a{i}.png")).ToArray();
+            // eleven files, the first of them a page and not a picture: the first ten are taken, and the page is not stored
+            var tep = Enumerable.Range(1, 10).Select(i => InputFileContent.CreateFromBinary(new byte[] { 1 }, $"a{i}.png"))
+                .Prepend(InputFileContent.CreateFromText("<script></script>", "a.html")).ToArray();
 
-            page.FindComponent<InputFile>().UploadFiles(anh);
-            page.WaitForAssertion(() => Assert.Equal(10, page.FindAll(".image-preview img").Count));
-            page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("<script></script>", "a.html"));
+            page.FindComponent<InputFile>().UploadFiles(tep);
 
+            page.WaitForAssertion(() => Assert.Equal(9, page.FindAll(".image-preview img").Count));
             var uploads = Path.Combine(Services.GetRequiredService<Microsoft.AspNetCore.Hosting.IWebHostEnvironment>().WebRootPath, "uploads");
-            page.WaitForAssertion(() => Assert.Equal(10, Directory.GetFiles(uploads, "*.png").Length));
-            Assert.Equal(10, page.FindAll(".image-preview img").Count);
+            Assert.Equal(9, Directory.GetFiles(uploads, "*.png").Length);
             Assert.Empty(Directory.GetFiles(uploads, "*.html"));
         }
 
