@@ -20,8 +20,6 @@ namespace Admin.Components.Pages.BanHang
         private DiaChi? diaChiDaChon;
         private bool showAddressSelect = false;
 
-        public BanHang() { }
-
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<PageTitle>(0);

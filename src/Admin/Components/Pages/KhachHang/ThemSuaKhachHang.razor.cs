@@ -41,11 +41,6 @@ namespace Admin.Components.Pages.KhachHang
 
         private KhachHangDTO currentKhachHang = new KhachHangDTO();
 
-        public ThemSuaKhachHang()
-        {
-            
-        }
-
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             if (!showModal)

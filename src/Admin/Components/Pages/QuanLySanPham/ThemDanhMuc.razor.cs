@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Linq.Expressions;
-using static Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers;
 
 namespace Admin.Components.Pages.QuanLySanPham
 {
