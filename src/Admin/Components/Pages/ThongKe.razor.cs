@@ -171,7 +171,7 @@ namespace Admin.Components.Pages.ThongKe
                 chitietmonAns = await ChiTietMonAnService.GetAll();
                 Console.WriteLine($"Loaded {hoaDons.Count} HoaDon records.");
                 Console.WriteLine($"Loaded {hoaDonChiTiets.Count} HoaDonChiTiet records.");
-                Console.WriteLine($"Loaded {chitietmonAns.Count} GiayChiTiet records.");
+                Console.WriteLine($"Loaded {chitietmonAns.Count} ChiTietMonAn records.");
                 monans2 = chitietmonAns
     .GroupBy(x => x.MonAnId)
     .Select(group =>

@@ -21,7 +21,6 @@ namespace Admin.Components.Pages.QuanLySanPham
     public class DanhSachChiTietMonAn : ComponentBase
     {
 		[Inject] private IMapper _mapper { get; set; }
-		[Inject] IJSRuntime JS { get; set; }
         [Inject] private IChiTietMonAnService ChiTietMonAnService { get; set; }
         [Inject] private IMonAnService monAnService { get; set; }
         [Inject] private IApiService apiService { get; set; }
@@ -631,8 +630,8 @@ namespace Admin.Components.Pages.QuanLySanPham
                 {
                     // Cập nhật chi tiết hiện có
                     chiTiet.Id = editingChiTiet.Id;
-					var respons = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                    if (!respons)
+					var response = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
+                    if (!response)
                     {
                         ShowMessage("Lỗi khi cập nhật chi tiết!", false);
                         return;
@@ -655,8 +654,8 @@ namespace Admin.Components.Pages.QuanLySanPham
                     {
                         // Cập nhật chi tiết hiện có
                         chiTiet.Id = chiTietExisting.Id;
-						var respon = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                        if (!respon)
+						var response = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
+                        if (!response)
                         {
                             ShowMessage("Lỗi khi cập nhật chi tiết!", false);
                             return;

@@ -295,20 +295,20 @@ namespace Admin.Components.Pages.QuanLySanPham
                     break;
             }
         }
-        void Them(string ten, string av)
+        void Them(string tab, string action)
         {
             showModal = true;
-            currentTab = ten;
-            currentAction = av;
+            currentTab = tab;
+            currentAction = action;
         }
-        void EditItem(string ten, string av, Guid itemid, string tendanhmuc, string mota)
+        void EditItem(string tab, string action, Guid itemid, string tendanhmuc, string mota)
         {
             id = itemid;
             itemname = tendanhmuc;
             itemmota = mota;    
             showModal = true;
-            currentTab = ten;
-            currentAction = av;
+            currentTab = tab;
+            currentAction = action;
 
         }
         async Task Close()

@@ -208,7 +208,7 @@ namespace Admin.Components.Pages.QuanLySanPham
             StateHasChanged();
         }
         #endregion
-        #region Xử lý dữ liệun
+        #region Xử lý dữ liệu
         private void OnTenChanged(ChangeEventArgs e)
         {
             var tenMonAn = e.Value?.ToString() ?? "";
