@@ -4,7 +4,7 @@ using BanHangPage = Admin.Components.Pages.BanHang.BanHang;
 
 namespace Admin.Tests
 {
-    // J10: a customer's delivery address picked on the sales page
+    // A customer's delivery address picked on the sales page
     public class BanHangTests : AdminTestContext
     {
         private async Task<KhachHang> PostKhachHang(string ten)

@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components.Forms;
 
 namespace Admin.Tests
 {
-    // J2: one dish with its details; J3: its details added, edited and switched in the modal
+    // One dish with its details; its details added, edited and switched in the modal
     public class DanhSachChiTietMonAnTests : AdminTestContext
     {
         private TheLoai theLoai = null!;

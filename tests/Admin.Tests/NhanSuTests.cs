@@ -6,7 +6,7 @@ using Bunit;
 
 namespace Admin.Tests
 {
-    // J7 customers, J8 employees, J9 positions
+    // Customers, employees and positions
     public class NhanSuTests : AdminTestContext
     {
         private static string[] Rows<T>(IRenderedComponent<T> page) where T : Microsoft.AspNetCore.Components.IComponent =>

@@ -4,7 +4,7 @@ using Bunit;
 
 namespace Admin.Tests
 {
-    // J5: the four tabs of categories, brands, suppliers and packings
+    // The four tabs of categories, brands, suppliers and packings
     public class QuanLyDanhMucTests : AdminTestContext
     {
         private static string[] Names(IRenderedComponent<QuanLyDanhMuc> page) =>

@@ -7,7 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Admin.Tests
 {
-    // J4: a dish added with all its details in one form
+    // A dish added with all its details in one form
     public class ThemMonAnTests : AdminTestContext
     {
         private TheLoai theLoai = null!;

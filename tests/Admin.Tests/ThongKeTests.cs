@@ -5,7 +5,7 @@ using ThongKePage = Admin.Components.Pages.ThongKe.ThongKe;
 
 namespace Admin.Tests
 {
-    // J6: the statistics page over the orders the API holds
+    // The statistics page over the orders the API holds
     public class ThongKeTests : AdminTestContext
     {
         private static string Text(AngleSharp.Dom.IElement e) => Regex.Replace(e.TextContent, @"\s+", " ").Trim();
