@@ -628,18 +628,7 @@ namespace Admin.Components.Pages.QuanLySanPham
             {
                 if (isEditingDetail && editingChiTiet != null)
                 {
-                    // Cập nhật chi tiết hiện có
-                    chiTiet.Id = editingChiTiet.Id;
-					var response = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                    if (!response)
-                    {
-                        ShowMessage("Lỗi khi cập nhật chi tiết!", false);
-                        return;
-                    }
-                    await LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
-                    ShowMessage("Cập nhật chi tiết thành công!", true);
-
-                    CloseDetailModal();
+                    await CapNhatChiTiet(chiTiet, editingChiTiet.Id);
                 }
                 else
                 {
@@ -652,17 +641,7 @@ namespace Admin.Components.Pages.QuanLySanPham
                     
                     if (chiTietExisting != null)
                     {
-                        // Cập nhật chi tiết hiện có
-                        chiTiet.Id = chiTietExisting.Id;
-						var response = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
-                        if (!response)
-                        {
-                            ShowMessage("Lỗi khi cập nhật chi tiết!", false);
-                            return;
-                        }
-                        await LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
-                        ShowMessage("Cập nhật chi tiết thành công!", true);
-                        CloseDetailModal();
+                        await CapNhatChiTiet(chiTiet, chiTietExisting.Id);
                     }
                     else
                     {
@@ -686,6 +665,21 @@ namespace Admin.Components.Pages.QuanLySanPham
             {
                 ShowMessage("Lỗi: " + ex.Message, false);
             }
+        }
+
+        // Cập nhật chi tiết hiện có
+        private async Task CapNhatChiTiet(ChiTietMonAnDTO chiTiet, Guid id)
+        {
+            chiTiet.Id = id;
+            var response = await apiService.PutAsync<ChiTietMonAn>("ChiTietMonAn", _mapper.Map<ChiTietMonAn>(chiTiet));
+            if (!response)
+            {
+                ShowMessage("Lỗi khi cập nhật chi tiết!", false);
+                return;
+            }
+            await LoadData(); // Tải lại dữ liệu để đảm bảo cập nhật
+            ShowMessage("Cập nhật chi tiết thành công!", true);
+            CloseDetailModal();
         }
 
         private async Task OnChiTietRemoved(ChiTietMonAnDTO chiTiet)
