@@ -257,8 +257,12 @@ namespace Admin.Components.Pages.KhachHang
                         NgaySinh = currentKhachHang.NgaySinh
                     };
                     API.Models.NguoiDung nguoiDungMoi = await apiService.PostAsync<API.Models.NguoiDung, API.Models.NguoiDung>("NguoiDung", _mapper.Map<API.Models.NguoiDung>(nguoiDung));
-                    currentKhachHang.NguoiDungId = nguoiDungMoi?.Id ?? Guid.Empty;
-                    API.Models.KhachHang khachHangMoi = nguoiDungMoi == null ? null : await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang>("KhachHang", _mapper.Map<API.Models.KhachHang>(currentKhachHang));
+                    API.Models.KhachHang khachHangMoi = null;
+                    if (nguoiDungMoi != null)
+                    {
+                        currentKhachHang.NguoiDungId = nguoiDungMoi.Id;
+                        khachHangMoi = await apiService.PostAsync<API.Models.KhachHang, API.Models.KhachHang>("KhachHang", _mapper.Map<API.Models.KhachHang>(currentKhachHang));
+                    }
 
                     if (nguoiDungMoi != null && khachHangMoi != null)
                     {
